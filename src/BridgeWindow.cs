@@ -8,7 +8,6 @@ using System.Windows.Input;
 using Autodesk.Revit.UI;
 using Microsoft.Web.WebView2.Core;
 using Microsoft.Web.WebView2.Wpf;
-using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
 namespace Tordero.Revit.Shared

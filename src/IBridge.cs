@@ -1,6 +1,3 @@
-using Autodesk.Revit.UI;
-using Newtonsoft.Json.Linq;
-
 namespace Tordero.Revit.Shared
 {
     /// <summary>

@@ -1,5 +1,4 @@
 using System;
-using Autodesk.Revit.UI;
 using Newtonsoft.Json.Linq;
 
 namespace Tordero.Revit.Shared
